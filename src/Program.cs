@@ -9,7 +9,7 @@ namespace _4bitImageConverter
     {
         static void Main(string[] args)
         {
-            string[] files = Directory.GetFiles(".\\");
+            string[] files = Directory.GetFiles(".");
 
             foreach (string file in files)
             {
