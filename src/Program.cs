@@ -26,6 +26,7 @@ namespace _4bitImageConverter
                         using (Image image = Image.FromFile(file))
                         {
                             Console.WriteLine("Format: {0}", Image.GetPixelFormatSize(image.PixelFormat));
+                            if (Image.GetPixelFormatSize(image.PixelFormat) >= 8) continue;
                             Console.WriteLine("This image is less than 8bpp. Fixing this issue.");
                             using (Bitmap bitmap = new Bitmap(image))
                             {
@@ -42,7 +43,10 @@ namespace _4bitImageConverter
                         // path while it is still open fails.
                         if (newImage != null)
                         {
-                            newImage.Save(file, ImageFormat.Png);
+                            using (newImage)
+                            {
+                                newImage.Save(file, ImageFormat.Png);
+                            }
                         }
                     }
                     catch (Exception exc)

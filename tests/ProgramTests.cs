@@ -11,7 +11,7 @@ namespace _4bitImageConverter.Tests
     public class ProgramTests
     {
         [Fact]
-        public void MainRewritesLowerCasePngsAs32BitArgbAndGoesOnPastBadFiles()
+        public void MainRewritesLowerCaseLowDepthPngsAs32BitArgbAndGoesOnPastBadFiles()
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
@@ -27,6 +27,11 @@ namespace _4bitImageConverter.Tests
                 four.UnlockBits(data);
                 four.Save("four.png", ImageFormat.Png);
             }
+            using (Bitmap eight = new Bitmap(4, 2, PixelFormat.Format8bppIndexed))
+            {
+                eight.Save("eight.png", ImageFormat.Png);
+            }
+            byte[] eightBefore = File.ReadAllBytes("eight.png");
             File.Copy("four.png", "FOUR.PNG");
             byte[] upperBefore = File.ReadAllBytes("FOUR.PNG");
             File.WriteAllText("bad.png", "not an image");
@@ -44,6 +49,7 @@ namespace _4bitImageConverter.Tests
                 Assert.Equal(red.ToArgb(), after.GetPixel(1, 0).ToArgb());
             }
             Assert.Equal(upperBefore, File.ReadAllBytes("FOUR.PNG"));
+            Assert.Equal(eightBefore, File.ReadAllBytes("eight.png"));
             Assert.Contains("bad.png" + Environment.NewLine + "EXCEPTION:", output.ToString());
             Assert.EndsWith("DONE", output.ToString().TrimEnd());
             Directory.Delete(folder, true);
